@@ -863,6 +863,30 @@ namespace HandyVault
         }
 
         /// <summary>
+        /// Open a link in the browser, created once and kept in the ie field.
+        /// </summary>
+        public void OpenInternetExplorer(string url)
+        {
+            try
+            {
+                if (ie == null)
+                {
+                    ie = new InternetExplorer();
+                    ie.DocumentComplete += new DWebBrowserEvents2_DocumentCompleteEventHandler(OpenInternetExplorer_DocumentComplete);
+                    ie.OnQuit += new DWebBrowserEvents2_OnQuitEventHandler(OpenInternetExplorer_OnQuit);
+                }
+
+                ie.Visible = true;
+                ie.Navigate(url);
+            }
+            catch (Exception ex)
+            {
+                var message = VaultClient.GetErrorMessage(ex);
+                MessageBox.Show(owner, message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
         /// Fills every named input on the loaded page from the current entity's attributes. The
         /// Source attributes map an input name to an Instance attribute name. For example, Source
         /// "user"→"Login" and Instance "Login"→"bob" put "bob" into the input named "user". Inputs

@@ -103,6 +103,12 @@ namespace HandyVault.Controls
 
 			base.OnRowValidating(e);
 		}
+		protected override void OnRowLeave(DataGridViewCellEventArgs e)
+		{
+			// Mono's DataGridView never raises RowValidating, so leaving a row runs the same check.
+			OnRowValidating(new DataGridViewCellCancelEventArgs(e.ColumnIndex, e.RowIndex));
+			base.OnRowLeave(e);
+		}
 		public ImageList ImageList
 		{
 			get { return imageList; }

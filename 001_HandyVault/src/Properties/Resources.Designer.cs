@@ -65,11 +65,7 @@ namespace HandyVault.Properties
         /// <summary>
         ///   Looks up a localized string similar to Unhandled Exception Type: {0}
         ///
-        ///Messages: {1}
-        ///
-        ///Source: {2}
-        ///
-        ///StackTrace: {3}.
+        ///Messages: {1}.
         /// </summary>
         internal static string Log_UnhandledException_Type_String {
             get {
