@@ -98,6 +98,7 @@ namespace mshtml
 			{
 				node.SetAttributeValue("value", value);
 				Console.WriteLine("{0}={1}", name, value);
+				Console.Out.Flush();
 			}
 		}
 	}

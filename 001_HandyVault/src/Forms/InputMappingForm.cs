@@ -25,7 +25,7 @@ namespace HandyVault.Forms
         /// <summary>Gets or sets the entity whose maps are edited</summary>
         public VaultEntity Entity { get; set; }
 
-        /// <summary>Handles the Load event</summary>
+        /// <summary>Handles the Load event: a row for each input, with the field it takes</summary>
         private void InputMappingForm_Load(object sender, EventArgs e)
         {
             client = Manager.GetSelectedClient();
@@ -33,31 +33,39 @@ namespace HandyVault.Forms
             NameValueCollection mappings = client.GetAttributes(Entity, AttributeType.Source);
             string[] fields = client.GetAttributes(Entity, AttributeType.Instance).AllKeys;
 
-            // a map may name a field that is gone, so the choices hold it too
-            fieldColumn.Items.Add(string.Empty);
-            foreach (string field in fields.Union(mappings.AllKeys.Select(input => mappings[input])))
-            {
-                fieldColumn.Items.Add(field);
-            }
-
             foreach (string input in (Manager.Fields ?? new string[0]).Union(mappings.AllKeys))
             {
-                mappingGridView.Rows.Add(input, mappings[input] ?? string.Empty);
+                int top = mappingPanel.Controls.Count / 2 * 27;
+
+                Label inputLabel = new Label();
+                inputLabel.AutoSize = true;
+                inputLabel.Location = new System.Drawing.Point(0, top + 3);
+                inputLabel.Text = input;
+
+                ComboBox fieldComboBox = new ComboBox();
+                fieldComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+                fieldComboBox.Location = new System.Drawing.Point(178, top);
+                fieldComboBox.Tag = input;
+                fieldComboBox.Width = 170;
+                // a map may name a field that is gone, so the choices hold it too
+                fieldComboBox.Items.AddRange(new string[] { string.Empty }.Union(fields).Union(new string[] { mappings[input] ?? string.Empty }).ToArray());
+                fieldComboBox.SelectedItem = mappings[input] ?? string.Empty;
+
+                mappingPanel.Controls.Add(inputLabel);
+                mappingPanel.Controls.Add(fieldComboBox);
             }
         }
 
         /// <summary>Handles the Click event</summary>
         private void okButton_Click(object sender, EventArgs e)
         {
-            mappingGridView.EndEdit();
-
             NameValueCollection mappings = new NameValueCollection();
-            foreach (DataGridViewRow row in mappingGridView.Rows)
+            foreach (ComboBox fieldComboBox in mappingPanel.Controls.OfType<ComboBox>())
             {
-                string field = row.Cells[1].Value as string;
+                string field = (string)fieldComboBox.SelectedItem;
                 if (!string.IsNullOrEmpty(field))
                 {
-                    mappings.Add((string)row.Cells[0].Value, field);
+                    mappings.Add((string)fieldComboBox.Tag, field);
                 }
             }
 
@@ -66,47 +74,44 @@ namespace HandyVault.Forms
 
         #region Windows Form Designer generated code
 
-        private System.Windows.Forms.DataGridView mappingGridView;
-        private System.Windows.Forms.DataGridViewTextBoxColumn inputColumn;
-        private System.Windows.Forms.DataGridViewComboBoxColumn fieldColumn;
+        private System.Windows.Forms.Label inputLabel;
+        private System.Windows.Forms.Label fieldLabel;
+        private System.Windows.Forms.Panel mappingPanel;
         private System.Windows.Forms.Button okButton;
         private System.Windows.Forms.Button cancelButton;
 
         /// <summary>Initialize the form's controls</summary>
         private void InitializeComponent()
         {
-            this.mappingGridView = new System.Windows.Forms.DataGridView();
-            this.inputColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.fieldColumn = new System.Windows.Forms.DataGridViewComboBoxColumn();
+            this.inputLabel = new System.Windows.Forms.Label();
+            this.fieldLabel = new System.Windows.Forms.Label();
+            this.mappingPanel = new System.Windows.Forms.Panel();
             this.okButton = new System.Windows.Forms.Button();
             this.cancelButton = new System.Windows.Forms.Button();
-            ((System.ComponentModel.ISupportInitialize)(this.mappingGridView)).BeginInit();
             this.SuspendLayout();
             // 
-            // mappingGridView
+            // inputLabel
             // 
-            this.mappingGridView.AllowUserToAddRows = false;
-            this.mappingGridView.AllowUserToDeleteRows = false;
-            this.mappingGridView.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
-            this.mappingGridView.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] { this.inputColumn, this.fieldColumn });
-            this.mappingGridView.Location = new System.Drawing.Point(12, 12);
-            this.mappingGridView.Name = "mappingGridView";
-            this.mappingGridView.RowHeadersVisible = false;
-            this.mappingGridView.Size = new System.Drawing.Size(356, 200);
-            this.mappingGridView.TabIndex = 0;
+            this.inputLabel.AutoSize = true;
+            this.inputLabel.Location = new System.Drawing.Point(12, 9);
+            this.inputLabel.Name = "inputLabel";
+            this.inputLabel.Text = "Page Input";
             // 
-            // inputColumn
+            // fieldLabel
             // 
-            this.inputColumn.HeaderText = "Page Input";
-            this.inputColumn.Name = "inputColumn";
-            this.inputColumn.ReadOnly = true;
-            this.inputColumn.Width = 170;
+            this.fieldLabel.AutoSize = true;
+            this.fieldLabel.Location = new System.Drawing.Point(190, 9);
+            this.fieldLabel.Name = "fieldLabel";
+            this.fieldLabel.Text = "Field";
             // 
-            // fieldColumn
+            // mappingPanel
             // 
-            this.fieldColumn.HeaderText = "Field";
-            this.fieldColumn.Name = "fieldColumn";
-            this.fieldColumn.Width = 170;
+            this.mappingPanel.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+            this.mappingPanel.AutoScroll = true;
+            this.mappingPanel.Location = new System.Drawing.Point(12, 27);
+            this.mappingPanel.Name = "mappingPanel";
+            this.mappingPanel.Size = new System.Drawing.Size(356, 185);
+            this.mappingPanel.TabIndex = 0;
             // 
             // okButton
             // 
@@ -136,7 +141,9 @@ namespace HandyVault.Forms
             this.AcceptButton = this.okButton;
             this.CancelButton = this.cancelButton;
             this.ClientSize = new System.Drawing.Size(380, 257);
-            this.Controls.Add(this.mappingGridView);
+            this.Controls.Add(this.inputLabel);
+            this.Controls.Add(this.fieldLabel);
+            this.Controls.Add(this.mappingPanel);
             this.Controls.Add(this.okButton);
             this.Controls.Add(this.cancelButton);
             this.MinimizeBox = false;
@@ -145,7 +152,6 @@ namespace HandyVault.Forms
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Input Maps";
             this.Load += new System.EventHandler(this.InputMappingForm_Load);
-            ((System.ComponentModel.ISupportInitialize)(this.mappingGridView)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
         }
