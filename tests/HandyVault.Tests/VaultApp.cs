@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,6 +7,10 @@ using System.Windows.Forms;
 using HandyVault.Controls;
 using HandyVault.Forms;
 using HandyVault.Services;
+using Xunit;
+
+// Windows Forms runs on one thread at a time here.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace HandyVault.Tests
 {
@@ -42,6 +47,11 @@ namespace HandyVault.Tests
 			return parent.Nodes.Cast<VaultEntityNode>().Single(n => n.Text == name);
 		}
 
+		public static T Find<T>(Control parent, string name) where T : Control
+		{
+			return (T)parent.Controls.Find(name, true).Single();
+		}
+
 		public static T Field<T>(object target, string name)
 		{
 			return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
@@ -50,7 +60,7 @@ namespace HandyVault.Tests
 		public static object Call(object target, string name, params object[] args)
 		{
 			MethodInfo method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-				.Single(m => m.Name == name && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args.Select(a => a.GetType())));
+				.Single(m => m.Name == name && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args.Select(a => a.GetType()), new AssignableFrom()));
 			try
 			{
 				return method.Invoke(target, args);
@@ -59,6 +69,13 @@ namespace HandyVault.Tests
 			{
 				throw ex.InnerException;
 			}
+		}
+
+		private class AssignableFrom : IEqualityComparer<Type>
+		{
+			public bool Equals(Type parameter, Type argument) { return parameter.IsAssignableFrom(argument); }
+
+			public int GetHashCode(Type type) { return 0; }
 		}
 
 		public void Dispose()
