@@ -185,6 +185,10 @@ namespace HandyVault.Tests
 				app.Manager.Paste();
 				app.Manager.Paste();
 				Assert.Equal("hellohello", text.Text);
+				app.Manager.Undo();
+				Assert.Equal("hello", text.Text);
+				app.Manager.Redo();
+				Assert.Equal("hellohello", text.Text);
 				app.Manager.SelectAll();
 				Clipboard.Clear();
 				app.Manager.Copy();
