@@ -54,9 +54,13 @@ namespace System.Data.SqlServerCe
 			DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
 			builder.ConnectionString = connectionString;
 			string path = Convert.ToString(builder["Data Source"]);
-			if (create == File.Exists(path))
+			if (create && File.Exists(path))
 			{
-				throw new SqlCeException(create ? "The database file already exists. [ " + path + " ]" : "The database file cannot be found. [ " + path + " ]");
+				throw new SqlCeException("The database file already exists. [ " + path + " ]");
+			}
+			if (!create && !File.Exists(path))
+			{
+				throw new SqlCeException("The database file cannot be found. [ " + path + " ]");
 			}
 
 			IntPtr db;
