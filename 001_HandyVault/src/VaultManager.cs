@@ -195,6 +195,13 @@ namespace HandyVault
                     {
                         fileNode.Client.Close();
                         fileNode.Remove();
+
+                        // Mono's tree keeps a removed descendant selected, where Windows' selects
+                        // a node still in the tree.
+                        if (fileNode.IsAncestorOf(this.treeView.SelectedNode))
+                        {
+                            this.treeView.SelectedNode = this.treeView.Nodes.Count > 0 ? this.treeView.Nodes[0] : null;
+                        }
                     }
 
                     // SelectedFileNode is checked again after removal because the tree may select
@@ -246,11 +253,20 @@ namespace HandyVault
                     // edit root node
                     if (this.treeView.Nodes.Count > 0)
                     {
-                        var node = this.treeView.Nodes[0] as VaultEntityNode;
+                        var node = this.treeView.SelectedNode as VaultEntityNode;
 
-                        if (node != null)
+                        if (node != null && this.owner.ContainsFocus)
                         {
                             node.BeginEdit();
+                        }
+                        else if (node != null)
+                        {
+                            // under Mono the window takes the focus back only after the dialog has
+                            // closed, and that ends an edit begun before; so it begins once the tree
+                            // has the focus
+                            EventHandler edit = null;
+                            edit = delegate { this.treeView.GotFocus -= edit; this.owner.BeginInvoke(new MethodInvoker(node.BeginEdit)); };
+                            this.treeView.GotFocus += edit;
                         }
                     }
                 }
@@ -320,6 +336,12 @@ namespace HandyVault
 
                     // delete selected node
                     node.Client.DeleteEntity(node.Entity);
+
+                    // select the parent, as Mono's tree keeps a removed descendant selected
+                    if (node.IsAncestorOf(treeView.SelectedNode))
+                    {
+                        treeView.SelectedNode = node.Parent;
+                    }
 
                     // remove node from treeview
                     node.Remove();
@@ -1010,7 +1032,7 @@ namespace HandyVault
                     // select root node
                     if (this.treeView.Nodes.Count > 0)
                     {
-                        var node = this.treeView.Nodes[0] as VaultEntityNode;
+                        var node = this.treeView.SelectedNode as VaultEntityNode;
 
                         if (node != null)
                         {

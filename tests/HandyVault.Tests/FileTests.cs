@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using HandyVault.Controls;
 using HandyVault.Forms;
 using HandyVault.Services;
 using Xunit;
@@ -104,18 +105,30 @@ namespace HandyVault.Tests
 		}
 
 		[Fact]
-		public void CloseRemovesTheSelectedFileAndTurnsItsCommandsOff()
+		public void CloseRemovesTheSelectedFileSelectsAnotherAndTurnsItsCommandsOffWhenNoneIsLeft()
 		{
 			using (var app = new VaultApp())
 			{
 				var close = Menu(app.Form, "&File", "&Close");
-				app.Tree.SelectedNode = app.Root;
-				Assert.True(close.Enabled);
+				var view = Menu(app.Form, "&View", null);
+				var first = app.Root;
+				app.Manager.NewEntity(first, "Item");
+				var second = new VaultClient();
+				second.Create(Path.Combine(app.Folder, "Second.hvd"), "pw");
+				app.Manager.OpenFile(second);
+				app.Manager.NewEntity((VaultEntityNode)app.Tree.SelectedNode, "Item");
 
+				// an item of the closed file was selected: a node of the other file takes its place
+				Assert.True(app.Manager.CloseFile());
+				Assert.Same(first, app.Manager.SelectedFileNode);
+				Assert.IsType<VaultListView>(app.View);
+
+				app.Tree.SelectedNode = app.Child(first, "New Item");
 				Assert.True(app.Manager.CloseFile());
 
 				Assert.Empty(app.Tree.Nodes);
 				Assert.False(close.Enabled);
+				Assert.False(view.Enabled);
 				Assert.Throws<NullReferenceException>(() => app.Client.GetEntities(null));
 			}
 		}
