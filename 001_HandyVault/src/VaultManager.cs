@@ -1026,19 +1026,8 @@ namespace HandyVault
                     var client = new VaultClient();
                     client.Open(filename, form.OldPassword);
 
-                    // open new file
+                    // open new file; this selects its root node
                     this.OpenFile(client);
-
-                    // select root node
-                    if (this.treeView.Nodes.Count > 0)
-                    {
-                        var node = this.treeView.SelectedNode as VaultEntityNode;
-
-                        if (node != null)
-                        {
-                            this.treeView.SelectedNode = node;
-                        }
-                    }
                 }
             }
             catch (Exception ex)
