@@ -1070,6 +1070,11 @@ namespace HandyVault
         /// </summary>
         public void Refresh(VaultEntityNode node)
         {
+            // the current entity is looked at before the clear, as Mono's tree keeps a removed
+            // descendant selected and cuts it off from the folder
+            var selectedNode = this.treeView.SelectedNode as VaultEntityNode;
+            var isChild = selectedNode != null && node.IsAncestorOf(selectedNode);
+
             // remove existing child nodes
             node.Nodes.Clear();
 
@@ -1078,9 +1083,7 @@ namespace HandyVault
             node.Refresh();
 
             // select folder, if the current entity is a child
-            var selectedNode = this.treeView.SelectedNode as VaultEntityNode;
-
-            if (selectedNode != null && node.IsAncestorOf(selectedNode))
+            if (isChild)
             {
                 this.treeView.SelectedNode = node;
                 this.SetContext(node);

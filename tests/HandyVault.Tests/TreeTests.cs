@@ -78,6 +78,14 @@ namespace HandyVault.Tests
 				app.Client.SetAttribute(item.Entity, Data.AttributeType.User, "Login", "bob");
 				app.Client.CreateEntity(app.Root.Entity, "Item", "Added elsewhere", false);
 
+				// a refreshed folder takes the selection from a node below it at any depth
+				app.Manager.NewEntity(folder, "Folder");
+				app.Manager.NewEntity(app.Child(folder, "New Folder"), "Item");
+				app.Tree.SelectedNode = app.Child(app.Child(folder, "New Folder"), "New Item");
+				app.Manager.Refresh(folder);
+				Assert.Same(folder, app.Tree.SelectedNode);
+				Assert.IsType<VaultListView>(app.View);
+
 				app.Client.DeleteEntity(folder.Entity);
 				app.Manager.Refresh(app.Root);
 
