@@ -15,9 +15,8 @@ namespace HandyVault
 			int numberX, numberY;
 			DateTime dateX, dateY;
 			IPAddress addressX, addressY;
-			// Subtraction can overflow for far-apart integers and flip the sign of the result.
 			if (int.TryParse(textX, out numberX) && int.TryParse(textY, out numberY))
-				result = numberX - numberY;
+				result = numberX.CompareTo(numberY);
 			else if (DateTime.TryParse(textX, out dateX) && DateTime.TryParse(textY, out dateY))
 				result = DateTime.Compare(dateX, dateY);
 			else if (IPAddress.TryParse(textX, out addressX) && IPAddress.TryParse(textY, out addressY))

@@ -64,7 +64,7 @@ namespace HandyVault
 			else
 			{
 				// exception object was null
-				log.Write(Resources.Log_UnhandledException, LogSeverity.Error);
+				log.Write(string.Format(CultureInfo.CurrentCulture, Resources.Log_UnhandledException, e.ExceptionObject), LogSeverity.Error);
 			}
 
 			// inform the user that the application has crashed

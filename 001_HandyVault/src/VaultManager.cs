@@ -243,6 +243,11 @@ namespace HandyVault
 
                 if (form.ShowDialog(this.owner) == DialogResult.OK)
                 {
+                    // Any existing file is deleted only once the password is given, so a cancelled
+                    // password keeps it; File > New's save dialog has already asked the user to
+                    // confirm overwriting it.
+                    File.Delete(filename);
+
                     // open database file
                     var client = new VaultClient();
                     client.Create(filename, form.NewPassword);
@@ -485,14 +490,14 @@ namespace HandyVault
         }
 
         /// <summary>
-        /// Null becomes an empty cell. A value that contains a quote or comma is wrapped in quotes
-        /// and its quotes are doubled; for example, a"b,c becomes "a""b,c".
+        /// Null becomes an empty cell. A value that contains a quote, comma or line break is wrapped
+        /// in quotes and its quotes are doubled; for example, a"b,c becomes "a""b,c".
         /// </summary>
         private string Quoted(string value)
         {
             if (value == null) { return string.Empty; }
 
-            if (value.Contains("\"") || value.Contains(","))
+            if (value.Contains("\"") || value.Contains(",") || value.Contains("\r") || value.Contains("\n"))
                 return "\"" + value.Replace("\"", "\"\"") + "\"";
             else
                 return value;
@@ -871,9 +876,6 @@ namespace HandyVault
                 // select or create file
                 if (form.ShowDialog(owner) == DialogResult.OK)
                 {
-                    // Any existing file is deleted before creation because the save dialog has
-                    // already asked the user to confirm overwriting it.
-                    File.Delete(form.FileName);
                     this.CreateFile(form.FileName);
                 }
             }

@@ -100,6 +100,21 @@ namespace HandyVault.Tests
 				Assert.InRange(password.Count(char.IsLower), 2, 6);
 				Assert.InRange(password.Count(char.IsDigit), 2, 6);
 				Assert.Equal(2, password.Count(c => "!@#$%^&*(){}[]".IndexOf(c) >= 0));
+
+				// cleared sets add nothing, and the password ends when the other sets are spent
+				VaultApp.Find<TextBox>(form, "upperTextBox").Text = "";
+				VaultApp.Find<TextBox>(form, "lowerTextBox").Text = "";
+				VaultApp.Find<Button>(form, "generateButton").PerformClick();
+				Assert.Equal(8, form.Password.Length);
+				Assert.Equal(2, form.Password.Count(c => "!@#$%^&*(){}[]".IndexOf(c) >= 0));
+				Assert.Equal(6, form.Password.Count(char.IsDigit));
+			}
+
+			// Load runs before the dialog and its buttons are visible
+			using (var form = new PasswordGeneratorForm())
+			{
+				VaultApp.Call(form, "PasswordGenerationForm_Load", form, EventArgs.Empty);
+				Assert.InRange(form.Password.Length, 10, 12);
 			}
 		}
 	}

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using HandyVault.Controls;
 using Xunit;
@@ -109,6 +111,14 @@ namespace HandyVault.Tests
 				Assert.Equal(DragDropEffects.None, item.GetDropEffect(moveFolder, DragDropEffects.Move));
 				Assert.Equal(DragDropEffects.None, folder.GetDropEffect(moveFolder, DragDropEffects.Move));
 				Assert.Equal(DragDropEffects.Move, folder.GetDropEffect(moveItem, DragDropEffects.Move));
+
+				// dragging over the tree's top edge scrolls it until the drag leaves the tree
+				var edge = app.Tree.PointToScreen(new System.Drawing.Point(10, 20));
+				VaultApp.Call(app.Tree, "OnDragOver", new DragEventArgs(moveItem, 0, edge.X, edge.Y, DragDropEffects.Move, DragDropEffects.None));
+				var timer = (Timer)typeof(TreeViewEx).GetField("dragScrollTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(app.Tree);
+				Assert.True(timer.Enabled);
+				VaultApp.Call(app.Tree, "OnDragLeave", EventArgs.Empty);
+				Assert.False(timer.Enabled);
 
 				folder.DragDrop(moveItem, DragDropEffects.Move);
 

@@ -121,6 +121,16 @@ namespace HandyVault.Controls
 			base.OnDragDrop(e);
 		}
 
+		/// <summary>
+		/// Fired when a drag leaves the tree or is cancelled over it; scrolling stops, since no
+		/// further drag-over arrives to stop it.
+		/// </summary>
+		protected override void OnDragLeave(EventArgs e)
+		{
+			dragScrollTimer.Enabled = false;
+			base.OnDragLeave(e);
+		}
+
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			// Remembers the pressed node so a later move can start dragging it.

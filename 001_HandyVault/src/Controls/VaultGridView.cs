@@ -17,6 +17,7 @@ namespace HandyVault.Controls
 		private VaultEntity entity;
 		private ImageList imageList;
 		private VaultManager manager;
+		private static readonly Font maskFont = new Font("Verdana", 9.75f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
 
 		public VaultClient Client
 		{
@@ -80,7 +81,7 @@ namespace HandyVault.Controls
 						// bullets. Only the displayed value changes; the cell keeps the real text,
 						// and editing shows it unmasked.
 						e.Value = string.Empty.PadRight(value.Length, '\x2022');
-						e.CellStyle.Font = new Font("Verdana", 9.75f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+						e.CellStyle.Font = maskFont;
 						e.FormattingApplied = true;
 					}
 				}

@@ -77,8 +77,9 @@ namespace HandyVault.Forms
             passwordMin.Value = 10;
             passwordMax.Value = 12;
 
-            // Fills the password box so the dialog opens with a ready result.
-            generateButton.PerformClick();
+            // Fills the password box so the dialog opens with a ready result. The handler is
+            // called directly, as PerformClick does nothing while the button is not yet visible.
+            generateButton_Click(generateButton, EventArgs.Empty);
         }
 
         #region Control Event Handlers
@@ -194,52 +195,54 @@ namespace HandyVault.Forms
 
             var passwordChars = new System.Text.StringBuilder();
 
-            // pick and add the initial min characters
-            for (int i = 0; i < upperMin.Value; i++)
+            // pick and add the initial min characters; a set whose box was cleared adds none
+            for (int i = 0; i < upperMin.Value && upperTextBox.Text.Length > 0; i++)
             {
                 int index = randNumpwo.Next(upperTextBox.Text.Length);
                 passwordChars.Append(upperTextBox.Text.Substring(index, 1));
             }
 
-            for (int i = 0; i < lowerMin.Value; i++)
+            for (int i = 0; i < lowerMin.Value && lowerTextBox.Text.Length > 0; i++)
             {
                 int index = randNumpwo.Next(lowerTextBox.Text.Length);
                 passwordChars.Append(lowerTextBox.Text.Substring(index, 1));
             }
 
-            for (int i = 0; i < numbersMin.Value; i++)
+            for (int i = 0; i < numbersMin.Value && numbersTextBox.Text.Length > 0; i++)
             {
                 int index = randNumpwo.Next(numbersTextBox.Text.Length);
                 passwordChars.Append(numbersTextBox.Text.Substring(index, 1));
             }
 
-            for (int i = 0; i < specialMin.Value; i++)
+            for (int i = 0; i < specialMin.Value && specialTextBox.Text.Length > 0; i++)
             {
                 int index = randNumpwo.Next(specialTextBox.Text.Length);
                 passwordChars.Append(specialTextBox.Text.Substring(index, 1));
             }
 
             // Each limit is how many characters a set may still add beyond its minimum. It stays
-            // non-negative while the ValueChanged handlers keep min at or below max. The length
-            // that follows is passwordMin plus a draw from 0 to the span. With 10 and 12, Next(3)
-            // gives 0 to 2, so the length is 10, 11 or 12 inclusive.
-            int localUpperLimit = (int)(upperMax.Value - upperMin.Value);
-            int localLowerLimit = (int)(lowerMax.Value - lowerMin.Value);
-            int localNumbersLimit = (int)(numbersMax.Value - numbersMin.Value);
-            int localSpecialLimit = (int)(specialMax.Value - specialMin.Value);
+            // non-negative while the ValueChanged handlers keep min at or below max, and is 0 for
+            // a set whose box was cleared. The length that follows is passwordMin plus a draw
+            // from 0 to the span. With 10 and 12, Next(3) gives 0 to 2, so the length is 10, 11
+            // or 12 inclusive.
+            int localUpperLimit = upperTextBox.Text.Length == 0 ? 0 : (int)(upperMax.Value - upperMin.Value);
+            int localLowerLimit = lowerTextBox.Text.Length == 0 ? 0 : (int)(lowerMax.Value - lowerMin.Value);
+            int localNumbersLimit = numbersTextBox.Text.Length == 0 ? 0 : (int)(numbersMax.Value - numbersMin.Value);
+            int localSpecialLimit = specialTextBox.Text.Length == 0 ? 0 : (int)(specialMax.Value - specialMin.Value);
             
             // calculate how long the password is
             int passwordSize = (int)passwordMin.Value + randNumpwo.Next((int)(passwordMax.Value - passwordMin.Value) + 1);
 
             // pick all additional characters until we get to the chosen length
-            while (passwordChars.Length < passwordSize)
+            while (passwordChars.Length < passwordSize && localUpperLimit + localLowerLimit + localNumbersLimit + localSpecialLimit > 0)
             {
                 // randomly pick a character type
                 int rIndex = randNumpwo.Next(4);
                 // A draw may land on a set whose limit is spent; that pass appends nothing and the
-                // loop draws again. The loop ends because SetMaximum caps both length controls at
-                // the sum of the per-set maxima. The target length therefore never exceeds the
-                // minima plus the remaining limits.
+                // loop draws again. SetMaximum caps both length controls at the sum of the per-set
+                // maxima, so the target length never exceeds the minima plus the remaining limits;
+                // with a cleared set it can, and the loop then ends when every limit is spent, with
+                // a shorter password.
                 switch (rIndex)
                 {
                     case 0:
