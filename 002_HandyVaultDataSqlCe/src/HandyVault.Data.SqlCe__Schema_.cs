@@ -89,10 +89,14 @@ namespace HandyVault.Data.SqlCe
 
 				return NotInstalled;
 			}
-			catch (SqlCeException)
+			catch (SqlCeException ex)
 			{
-				//If this error is returned it means the table doesn't exist.
+				//Only this error means the table doesn't exist; any other is passed on.
 				//ERR:25016="The specified table does not exist."
+				if (ex.NativeError != 25016)
+				{
+					throw;
+				}
 				return NotInstalled;
 			}
 		}

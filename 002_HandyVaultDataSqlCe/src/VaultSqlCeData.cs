@@ -619,7 +619,8 @@ namespace HandyVault.Data.SqlCe
 				byte[] data = Convert.FromBase64String("UExBQ0VIT0xERVI=");
 				password = Encoding.ASCII.GetString(data);
 			}
-			return string.Format("Data Source='{0}';Password='{1}';Encrypt=true;Mode=Exclusive;", filename, password);
+			// A quote inside a quoted value is doubled, so quotes and semicolons stay in the value.
+			return string.Format("Data Source='{0}';Password='{1}';Encrypt=true;Mode=Exclusive;", filename.Replace("'", "''"), password.Replace("'", "''"));
 		}
 
 		#region IDisposable Members
@@ -637,6 +638,10 @@ namespace HandyVault.Data.SqlCe
 
 		protected virtual void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				this.Close();
+			}
 		}
 
 		#endregion

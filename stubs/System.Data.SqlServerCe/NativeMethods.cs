@@ -177,7 +177,7 @@ namespace System.Data.SqlServerCe
 				throw new SqlCeException("The specified password does not match the database password.");
 			}
 			string message = db == IntPtr.Zero ? "SQLite error " + result : Marshal.PtrToStringUni(sqlite3_errmsg16(db));
-			throw new SqlCeException(message);
+			throw new SqlCeException(message, message.StartsWith("no such table", StringComparison.Ordinal) ? 25016 : 0);
 		}
 
 		private static byte[] Utf8(string text)

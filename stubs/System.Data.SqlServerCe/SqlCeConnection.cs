@@ -109,8 +109,17 @@ namespace System.Data.SqlServerCe
 	public class SqlCeException : Common.DbException
 	{
 		public SqlCeException(string message)
-			: base(message)
+			: this(message, 0)
 		{
 		}
+
+		public SqlCeException(string message, int nativeError)
+			: base(message)
+		{
+			NativeError = nativeError;
+		}
+
+		/// <summary>The engine's error number; 25016 is a missing table.</summary>
+		public int NativeError { get; private set; }
 	}
 }

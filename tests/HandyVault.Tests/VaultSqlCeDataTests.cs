@@ -47,6 +47,30 @@ namespace HandyVault.Tests
 			Assert.Equal(Guid.Empty, reopened.ParentID);
 			Assert.Equal("hunter2-plaintext", data.GetAttribute(reopened, AttributeType.User, "Password"));
 			Assert.Equal("List", data.GetEntityType(reopened.TypeName).DefaultView);
+
+			// disposing the store closes its connection, as a using block expects
+			data.Dispose();
+			Assert.Null(VaultApp.Field<SqlCeConnection>(data, "connection"));
+		}
+
+		[Fact]
+		public void QuotesAndSemicolonsStayInTheFileNameAndPassword()
+		{
+			var odd = Path.Combine(Path.GetTempPath(), "o'n;e " + Guid.NewGuid() + ".hvd");
+			try
+			{
+				data.Create(odd, "it's;mine");
+				data.Close();
+
+				Assert.Throws<SqlCeException>(() => new VaultSqlCeData().Open(odd, "it"));
+				data.Open(odd, "it's;mine");
+				Assert.Equal(odd, data.FileName);
+			}
+			finally
+			{
+				data.Close();
+				File.Delete(odd);
+			}
 		}
 
 		[Fact]
