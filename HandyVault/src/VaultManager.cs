@@ -143,8 +143,8 @@ namespace HandyVault
             {
                 foreach (var entity in node.Client.GetEntities(node.Entity))
                 {
-                    var edvEntityNode = new VaultEntityNode(this, node.Client, entity);
-                    node.AddNode(edvEntityNode);
+                    var childNode = new VaultEntityNode(this, node.Client, entity);
+                    node.AddNode(childNode);
                 }
             }
             catch (Exception ex)
@@ -415,7 +415,7 @@ namespace HandyVault
         /// <summary>
         /// Export a folder to a CSV file.
         /// </summary>
-        public void ExportCsvFile(VaultEntityNode vaultEndityNode)
+        public void ExportCsvFile(VaultEntityNode node)
         {
             try
             {
@@ -427,7 +427,7 @@ namespace HandyVault
                 if (form.ShowDialog(owner) == System.Windows.Forms.DialogResult.OK)
                 {
                     owner.Cursor = Cursors.WaitCursor;
-                    this.ExportCsvFile(vaultEndityNode, form.FileName);
+                    this.ExportCsvFile(node, form.FileName);
                 }
             }
             catch (Exception ex)

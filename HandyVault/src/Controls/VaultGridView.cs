@@ -66,12 +66,12 @@ namespace HandyVault.Controls
 			// character replacement to hide passwords
 			if (e.ColumnIndex == 1 && e.RowIndex != this.NewRowIndex)
 			{
-				DataGridViewCell interiorCell = this.Rows[e.RowIndex].Cells[0];
+				DataGridViewCell nameCell = this.Rows[e.RowIndex].Cells[0];
 				DataGridViewCell dataCell = this.Rows[e.RowIndex].Cells[1];
 
 				// Column 0 holds the field name and column 1 its value; any name containing
 				// "password" (case-insensitive) or exactly "pin" has its value masked.
-				string name = interiorCell.Value.ToString(string.Empty).ToLower();
+				string name = nameCell.Value.ToString(string.Empty).ToLower();
 				string value = dataCell.Value.ToString(string.Empty);
 				if (name.Contains("password") || name == "pin")
 				{

@@ -150,12 +150,12 @@ namespace HandyVault.Controls
 				item.Text = child.Name;
 				item.ImageKey = entityType.ImageKey;
 
-				NameValueCollection att2 = Client.GetAttributes(child, AttributeType.User);
+				NameValueCollection childAttributes = Client.GetAttributes(child, AttributeType.User);
 				foreach (string k in cols)
 				{
 					// A child without an attribute of that name gets an empty subitem, so every
 					// item keeps one subitem per column.
-					item.SubItems.Add(att2[k]);
+					item.SubItems.Add(childAttributes[k]);
 				}
 
 				this.Items.Add(item);
@@ -177,10 +177,10 @@ namespace HandyVault.Controls
 			DelimitedStringCollection colWidths = new DelimitedStringCollection();
 			// Column 0 is the fixed Name column, so it is left out of ListColumns, but its width
 			// is saved first in ListWidths to keep the widths aligned with the columns.
-			foreach (ColumnHeader k in this.Columns)
+			foreach (ColumnHeader column in this.Columns)
 			{
-				if (k.Index > 0) cols.Add(k.Text);
-				colWidths.Add(k.Width.ToString());
+				if (column.Index > 0) cols.Add(column.Text);
+				colWidths.Add(column.Width.ToString());
 			}
 
 			NameValueCollection att = Client.GetAttributes(entity, AttributeType.Internal);

@@ -191,32 +191,32 @@ namespace HandyVault.Forms
         private void generateButton_Click(object sender, EventArgs e)
         {
             // create a random number generator
-            SecureRandom randNumpwo = new SecureRandom();
+            SecureRandom random = new SecureRandom();
 
             var passwordChars = new System.Text.StringBuilder();
 
             // pick and add the initial min characters; a set whose box was cleared adds none
             for (int i = 0; i < upperMin.Value && upperTextBox.Text.Length > 0; i++)
             {
-                int index = randNumpwo.Next(upperTextBox.Text.Length);
+                int index = random.Next(upperTextBox.Text.Length);
                 passwordChars.Append(upperTextBox.Text.Substring(index, 1));
             }
 
             for (int i = 0; i < lowerMin.Value && lowerTextBox.Text.Length > 0; i++)
             {
-                int index = randNumpwo.Next(lowerTextBox.Text.Length);
+                int index = random.Next(lowerTextBox.Text.Length);
                 passwordChars.Append(lowerTextBox.Text.Substring(index, 1));
             }
 
             for (int i = 0; i < numbersMin.Value && numbersTextBox.Text.Length > 0; i++)
             {
-                int index = randNumpwo.Next(numbersTextBox.Text.Length);
+                int index = random.Next(numbersTextBox.Text.Length);
                 passwordChars.Append(numbersTextBox.Text.Substring(index, 1));
             }
 
             for (int i = 0; i < specialMin.Value && specialTextBox.Text.Length > 0; i++)
             {
-                int index = randNumpwo.Next(specialTextBox.Text.Length);
+                int index = random.Next(specialTextBox.Text.Length);
                 passwordChars.Append(specialTextBox.Text.Substring(index, 1));
             }
 
@@ -231,13 +231,13 @@ namespace HandyVault.Forms
             int localSpecialLimit = specialTextBox.Text.Length == 0 ? 0 : (int)(specialMax.Value - specialMin.Value);
             
             // calculate how long the password is
-            int passwordSize = (int)passwordMin.Value + randNumpwo.Next((int)(passwordMax.Value - passwordMin.Value) + 1);
+            int passwordSize = (int)passwordMin.Value + random.Next((int)(passwordMax.Value - passwordMin.Value) + 1);
 
             // pick all additional characters until we get to the chosen length
             while (passwordChars.Length < passwordSize && localUpperLimit + localLowerLimit + localNumbersLimit + localSpecialLimit > 0)
             {
                 // randomly pick a character type
-                int rIndex = randNumpwo.Next(4);
+                int rIndex = random.Next(4);
                 // A draw may land on a set whose limit is spent; that pass appends nothing and the
                 // loop draws again. SetMaximum caps both length controls at the sum of the per-set
                 // maxima, so the target length never exceeds the minima plus the remaining limits;
@@ -249,7 +249,7 @@ namespace HandyVault.Forms
                         // upper case letters
                         if (localUpperLimit > 0)
                         {
-                            rIndex = randNumpwo.Next(upperTextBox.Text.Length);
+                            rIndex = random.Next(upperTextBox.Text.Length);
                             passwordChars.Append(upperTextBox.Text.Substring(rIndex, 1));
                             localUpperLimit--;
                         }
@@ -258,7 +258,7 @@ namespace HandyVault.Forms
                         // lower case letters
                         if (localLowerLimit > 0)
                         {
-                            rIndex = randNumpwo.Next(lowerTextBox.Text.Length);
+                            rIndex = random.Next(lowerTextBox.Text.Length);
                             passwordChars.Append(lowerTextBox.Text.Substring(rIndex, 1));
                             localLowerLimit--;
                         }
@@ -267,7 +267,7 @@ namespace HandyVault.Forms
                         // numbers
                         if (localNumbersLimit > 0)
                         {
-                            rIndex = randNumpwo.Next(numbersTextBox.Text.Length);
+                            rIndex = random.Next(numbersTextBox.Text.Length);
                             passwordChars.Append(numbersTextBox.Text.Substring(rIndex, 1));
                             localNumbersLimit--;
                         }
@@ -276,7 +276,7 @@ namespace HandyVault.Forms
                         // special characters
                         if (localSpecialLimit > 0)
                         {
-                            rIndex = randNumpwo.Next(specialTextBox.Text.Length);
+                            rIndex = random.Next(specialTextBox.Text.Length);
                             passwordChars.Append(specialTextBox.Text.Substring(rIndex, 1));
                             localSpecialLimit--;
                         }
@@ -293,7 +293,7 @@ namespace HandyVault.Forms
             // ordering equal odds.
             while (passwordChars.Length > 0)
             {
-                int sIndex = randNumpwo.Next(passwordChars.Length);
+                int sIndex = random.Next(passwordChars.Length);
                 mixedPasswordChars.Append(passwordChars[sIndex]);
                 passwordChars.Remove(sIndex, 1);   // otherwise we might get duplicates
             }
