@@ -395,7 +395,7 @@ namespace HandyVault
                 form.Filter = "XML Files (*.xml)|*.xml|All Files (*.*)|*.*";
 
                 // enter filename
-                if (form.ShowDialog(owner) == System.Windows.Forms.DialogResult.OK)
+                if (form.ShowDialog(owner) == DialogResult.OK)
                 {
                     owner.Cursor = Cursors.WaitCursor;
                     node.Client.ExportXml(node.Entity, form.FileName);
@@ -424,7 +424,7 @@ namespace HandyVault
                 form.Filter = "CSV Files (*.csv)|*.csv|All Files (*.*)|*.*";
 
                 // enter filename
-                if (form.ShowDialog(owner) == System.Windows.Forms.DialogResult.OK)
+                if (form.ShowDialog(owner) == DialogResult.OK)
                 {
                     owner.Cursor = Cursors.WaitCursor;
                     this.ExportCsvFile(node, form.FileName);
@@ -948,8 +948,7 @@ namespace HandyVault
 
                         if (mapping != null)
                         {
-                            var value = values[mapping];
-                            item.value = value;
+                            item.value = values[mapping];
                         }
                     }
                 }

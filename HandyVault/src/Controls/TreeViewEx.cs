@@ -62,13 +62,12 @@ namespace HandyVault.Controls
 
 		protected override void OnBeforeExpand(TreeViewCancelEventArgs e)
 		{
-			TreeNode entityNode = e.Node;
-			TreeViewExNode node = entityNode as TreeViewExNode;
+			TreeViewExNode node = e.Node as TreeViewExNode;
 			// Only a node still holding just the empty placeholder loads children, so each node
 			// loads once until the placeholder is put back.
-			if (node != null && entityNode.Nodes.Count == 1 && entityNode.Nodes[0].Text.Length == 0)
+			if (node != null && node.Nodes.Count == 1 && node.Nodes[0].Text.Length == 0)
 			{
-				entityNode.Nodes.Clear();
+				node.Nodes.Clear();
 				node.AddChildNodes(e);
 			}
 			base.OnBeforeExpand(e);

@@ -148,7 +148,7 @@ namespace HandyVault.Controls
 					if (this.Rows[r].Cells[c].Selected)
 					{
 						if (sbRow.Length > 0)
-							sbRow.Append('\x0009');
+							sbRow.Append('\t');
 
 						sbRow.Append(this.Rows[r].Cells[c].Value);
 					}
@@ -210,7 +210,7 @@ namespace HandyVault.Controls
 				{
 					if (line.Trim().Length > 0)
 					{
-						string[] items = line.Split(new char[] { '\x0009', ',', ':' }, 2);
+						string[] items = line.Split(new char[] { '\t', ',', ':' }, 2);
 						string name = items[0].Trim();
 						string value = (items.Length > 1 ? items[1].Trim() : string.Empty);
 
@@ -238,7 +238,7 @@ namespace HandyVault.Controls
 				{
 					if (line.Trim().Length > 0)
 					{
-						string[] items = line.Split(new char[] { '\x0009', ',', ':' }, 2);
+						string[] items = line.Split(new char[] { '\t', ',', ':' }, 2);
 						string name = items[0].Trim();
 						string value = (items.Length > 1 ? items[1].Trim() : string.Empty);
 

@@ -46,7 +46,7 @@ namespace HandyVault.Controls
 		{
 			// Column choices are kept in the entity's internal "ListColumns" attribute; after the
 			// dialog confirms, the view is rebuilt from the saved value.
-			DelimitedStringCollection dsc = new DelimitedStringCollection((string)Client.GetAttribute(entity, AttributeType.Internal, "ListColumns"));
+			DelimitedStringCollection dsc = new DelimitedStringCollection(Client.GetAttribute(entity, AttributeType.Internal, "ListColumns"));
 			ColumnsForm form = new ColumnsForm();
 			form.AvailableColumns.AddRange(Client.GetAttributeNames(entity));
 			form.AddedColumns.AddRange(dsc.ToArray());
