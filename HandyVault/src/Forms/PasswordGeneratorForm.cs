@@ -60,7 +60,7 @@ namespace HandyVault.Forms
             numbersMin.Minimum = 0;
             numbersMin.Maximum = 99;
             numbersMin.Value = 2;
-            numbersMin.Minimum = 0;
+            numbersMax.Minimum = 0;
             numbersMax.Maximum = 99;
             numbersMax.Value = 6;
 
