@@ -780,7 +780,7 @@ namespace HandyVault
                 }
 
                 // The target is expanded before the source node is attached, so its lazily loaded
-                // children are presumably filled first and the moved node is not added twice.
+                // children are filled first and the moved node is not added twice.
                 target.Expand();
                 // The store is updated first; the tree changes only if that move succeeds.
                 source.Client.MoveEntity(target.Entity, source.Entity);
